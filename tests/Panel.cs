@@ -4,14 +4,29 @@
 namespace InterpretingControl.Tests
 {
 	using System;
+	using System.Diagnostics;
+	using System.IO;
 	using System.Reflection;
+	using System.Threading;
 	using System.Windows.Forms;
+	using InterpretingControlExample;
 
 	/// <summary>
 	/// Reaches the panel's controls as a user would: reads them, presses them, pumps the messages.
 	/// </summary>
 	internal static class Panel
 	{
+		/// <summary>
+		/// The example's lab, with the panel enabled.
+		/// </summary>
+		public static Lab Enabled(Role role)
+		{
+			Lab lab = new Lab(role);
+			lab.View.SetCommand(CommandType.Enable);
+			Pump();
+			return lab;
+		}
+
 		/// <summary>
 		/// A private field of the owner or of its base types.
 		/// </summary>
@@ -25,29 +40,62 @@ namespace InterpretingControl.Tests
 			return (T)type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
 		}
 
-		public static string Text(STSView view, string label)
+		public static string Text(STSView view, string control)
 		{
 			Pump();
-			return Get<Control>(view, label).Text;
+			return Get<Control>(view, control).Text;
+		}
+
+		public static string Tooltip(STSView view, string button)
+		{
+			Pump();
+			return Get<ButtonControl.Button>(view, button).Tooltip;
+		}
+
+		public static bool Visible(STSView view, string control)
+		{
+			Pump();
+			return Get<Control>(view, control).Visible;
 		}
 
 		/// <summary>
-		/// Presses the button with the mouse and, unless held, releases it over the button.
+		/// Presses the button with the mouse and releases it over the button after the given time.
 		/// </summary>
-		public static void Press(STSView view, string button, bool release = true)
+		public static void Press(STSView view, string button, int milliseconds = 0)
 		{
-			Mouse(Get<Control>(view, button), "OnMouseDown");
-			if (release)
-			{
-				Release(view, button);
-			}
-			Pump();
+			Mouse(view, button, "OnMouseDown");
+			Wait(milliseconds);
+			Mouse(view, button, "OnMouseUp");
 		}
 
-		public static void Release(STSView view, string button)
+		/// <summary>
+		/// What the audio server and the player print while the action runs.
+		/// </summary>
+		public static string Printed(Action action)
 		{
-			Mouse(Get<Control>(view, button), "OnMouseUp");
-			Pump();
+			TextWriter console = Console.Out;
+			StringWriter printed = new StringWriter();
+			Console.SetOut(printed);
+			try
+			{
+				action();
+			}
+			finally
+			{
+				Console.SetOut(console);
+			}
+			return printed.ToString();
+		}
+
+		public static void Wait(int milliseconds)
+		{
+			Stopwatch watch = Stopwatch.StartNew();
+			do
+			{
+				Pump();
+				Thread.Sleep(10);
+			}
+			while (watch.ElapsedMilliseconds < milliseconds);
 		}
 
 		public static void Pump()
@@ -55,10 +103,15 @@ namespace InterpretingControl.Tests
 			Application.DoEvents();
 		}
 
-		private static void Mouse(Control control, string handler)
+		/// <summary>
+		/// Hands the button a mouse event over it ("OnMouseDown" or "OnMouseUp").
+		/// </summary>
+		public static void Mouse(STSView view, string button, string handler)
 		{
+			Control control = Get<Control>(view, button);
 			control.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic)
 				.Invoke(control, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 1, 1, 0) });
+			Pump();
 		}
 	}
 }
