@@ -90,7 +90,7 @@ namespace InterpretingControl.Tests
 			Lab lab = Panel.Enabled(Role.Interpreter);
 			using (lab.Form)
 			{
-				Assert.Equal("Interpreter, Channel: 03", Panel.Text(lab.View, Caption));
+				Assert.Equal("Interpreter, Ch: 03", Panel.Text(lab.View, Caption));
 				Assert.True(Panel.Visible(lab.View, "textBoxDelegateLanguage_"));
 
 				lab.SetState(lab.Me, TextIds.StateRoleName, Role.Observer);
@@ -115,13 +115,13 @@ namespace InterpretingControl.Tests
 					TextIds.StateInterpreterSessionIdName, "bob-booth");
 				lab.Stm.Remove(lab.ClassRoom, lab.Anna);
 				Panel.Press(lab.View, Prev);
-				Assert.Equal("Channel: 02", Panel.Text(lab.View, Channel));
+				Assert.Equal("Ch: 02", Panel.Text(lab.View, Channel));
 				Assert.Equal("Bob (German), Carl (Spanish)", Panel.Text(lab.View, Interpreters));
 
 				lab.Stm.Remove(lab.ClassRoom, lab.Bob);
-				Assert.Equal("Channel: 02", Panel.Text(lab.View, Channel));
+				Assert.Equal("Ch: 02", Panel.Text(lab.View, Channel));
 				lab.Stm.Remove(lab.ClassRoom, carl);
-				Assert.Equal("Channel: 00", Panel.Text(lab.View, Channel));
+				Assert.Equal("Ch: 00", Panel.Text(lab.View, Channel));
 				Assert.Equal(TextIds.NoneControlToolTip, Panel.Text(lab.View, Interpreters));
 			}
 		}
@@ -136,13 +136,15 @@ namespace InterpretingControl.Tests
 			{
 				Dictionary<string, PropertyBag> audio = lab.Stm.AudioOperationsInterface.Table;
 				Panel.Press(lab.View, Prev);
-				Assert.Equal("Channel: 01", Panel.Text(lab.View, Channel));
+				Assert.Equal("Ch: 01", Panel.Text(lab.View, Channel));
 				Assert.Equal("Anna (French)", Panel.Text(lab.View, Interpreters));
+				// The channel is not hidden under the interpreters.
+				Assert.True(Panel.Get<Control>(lab.View, Channel).Right <= Panel.Get<Control>(lab.View, Interpreters).Left);
 				Assert.Contains("ellen -> anna-booth", audio.Keys);
 				Assert.Equal(true, audio["ellen -> class"]["SpeakerMute"]);
 
 				Panel.Press(lab.View, Next);
-				Assert.Equal("Channel: 00", Panel.Text(lab.View, Channel));
+				Assert.Equal("Ch: 00", Panel.Text(lab.View, Channel));
 				Assert.DoesNotContain("ellen -> anna-booth", audio.Keys);
 				Assert.Equal(false, audio["ellen -> class"]["SpeakerMute"]);
 			}
@@ -166,9 +168,9 @@ namespace InterpretingControl.Tests
 				Panel.Press(lab.View, Prev);
 				Panel.Press(lab.View, Prev);
 				Panel.Press(lab.View, Prev);
-				Assert.Equal("Channel: 02", Panel.Text(lab.View, Channel));
+				Assert.Equal("Ch: 02", Panel.Text(lab.View, Channel));
 				Panel.Press(lab.View, Next);
-				Assert.Equal("Channel: 01", Panel.Text(lab.View, Channel));
+				Assert.Equal("Ch: 01", Panel.Text(lab.View, Channel));
 			}
 		}
 
@@ -184,9 +186,9 @@ namespace InterpretingControl.Tests
 
 				Panel.Press(lab.View, Prev);
 				Panel.Press(lab.View, "buttonPreset1");
-				Assert.Equal("Channel: 01", Panel.Text(lab.View, Channel));
+				Assert.Equal("Ch: 01", Panel.Text(lab.View, Channel));
 				Panel.Press(lab.View, "buttonPreset0");
-				Assert.Equal("Channel: 00", Panel.Text(lab.View, Channel));
+				Assert.Equal("Ch: 00", Panel.Text(lab.View, Channel));
 			}
 		}
 
@@ -202,7 +204,7 @@ namespace InterpretingControl.Tests
 				Assert.Equal(TextIds.DefaultControlToolTip, Panel.Tooltip(lab.View, "buttonPreset2"));
 
 				// The empty preset recalled the original, which every empty preset holds.
-				Assert.Equal("Channel: 00", Panel.Text(lab.View, Channel));
+				Assert.Equal("Ch: 00", Panel.Text(lab.View, Channel));
 				Assert.Equal(string.Empty, Panel.Printed(() => Panel.Press(lab.View, "buttonPreset3")));
 			}
 		}

@@ -13,7 +13,7 @@ namespace InterpretingControl
 		public const string CaptionObserver = "CaptionObserver";
 		public const string CaptionObserverText = "Observer";
 		public const string CaptionPresetId = "CaptionPresetId";
-		public const string CaptionPresetIdText = "Channel";
+		public const string CaptionPresetIdText = "Ch";
 		public const string Default = "Default";
 		public const string DefaultText = "Default";
 		public const string None = "None";
@@ -25,7 +25,7 @@ namespace InterpretingControl
 		/// <summary>Tooltip of a preset that holds a channel; {0} is the channel.</summary>
 		public const string PresetAssignedText = "Channel {0:00}";
 		public const string LanguageLabelText = "Language";
-		public const string PresetIdLabelText = "Channel: 00";
+		public const string PresetIdLabelText = "Ch: 00";
 		#endregion
 
 		#region Text joints
