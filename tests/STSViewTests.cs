@@ -108,21 +108,24 @@ namespace InterpretingControl.Tests
 			Lab lab = Panel.Enabled(Role.Delegate);
 			using (lab.Form)
 			{
+				Dictionary<string, PropertyBag> audio = lab.Stm.AudioOperationsInterface.Table;
+				Panel.Press(lab.View, Prev);
+				// Carl joins my channel before his session is known: I stay on it.
 				User carl = new User("carl");
 				lab.Stm.Add(lab.ClassRoom, carl);
-				lab.SetState(carl, TextIds.StateRoleName, Role.Interpreter, TextIds.StatePresetIdName, 2,
+				lab.SetState(carl, TextIds.StateRoleName, Role.Interpreter, TextIds.StatePresetIdName, 1,
 					TextIds.StateName, "Carl", TextIds.StateLanguageName, "Spanish",
-					TextIds.StateInterpreterSessionIdName, "bob-booth");
-				lab.Stm.Remove(lab.ClassRoom, lab.Anna);
-				Panel.Press(lab.View, Prev);
-				Assert.Equal("Ch: 02", Panel.Text(lab.View, Channel));
-				Assert.Equal("Bob (German), Carl (Spanish)", Panel.Text(lab.View, Interpreters));
+					TextIds.StateInterpreterSessionIdName, "anna-booth");
+				Assert.Equal("Ch: 01", Panel.Text(lab.View, Channel));
+				Assert.Equal("Anna (French), Carl (Spanish)", Panel.Text(lab.View, Interpreters));
 
-				lab.Stm.Remove(lab.ClassRoom, lab.Bob);
-				Assert.Equal("Ch: 02", Panel.Text(lab.View, Channel));
+				lab.Stm.Remove(lab.ClassRoom, lab.Anna);
+				Assert.Equal("Ch: 01", Panel.Text(lab.View, Channel));
+				Assert.Equal("Carl (Spanish)", Panel.Text(lab.View, Interpreters));
 				lab.Stm.Remove(lab.ClassRoom, carl);
 				Assert.Equal("Ch: 00", Panel.Text(lab.View, Channel));
 				Assert.Equal(TextIds.NoneControlToolTip, Panel.Text(lab.View, Interpreters));
+				Assert.DoesNotContain("ellen -> anna-booth", audio.Keys);
 			}
 		}
 		#endregion

@@ -343,8 +343,10 @@ namespace InterpretingControl
 							if ( currPresetId_ == presetId
 								&& null == this.FindInterpreters( interpreters_, currPresetId_ ) )
 							{
+								this.StopDelegate( (IItem)myUserInterface, (IItem)this.SearchSessionInfo( userData.SessionId ) );
 								this.PresetUpdate( null );
 							}
+							this.UpdateUi();
 						}
 					}
 					return;
@@ -667,7 +669,7 @@ namespace InterpretingControl
 
 				if ( userData.Slot != 0 && userData.Role == Role.Interpreter )
 				{
-					if ( userData.Slot == currPresetId_ )
+					if ( userData.Slot == currPresetId_ && this.IsValidInterpreter( userData ) )
 					{
 						this.PresetUpdate( userData );
 					}
