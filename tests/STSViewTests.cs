@@ -73,8 +73,12 @@ namespace InterpretingControl.Tests
 				Assert.NotEqual(TextIds.DefaultControlToolTip, Panel.Tooltip(lab.View, "buttonPreset1"));
 
 				lab.View.SetCommand(CommandType.Pause);
+				lab.View.SetCommand(CommandType.Enable);
+				// Enabled again, the indicator follows the toggle back to the interpretation.
+				Assert.True(Panel.Visible(lab.View, "pictureBoxTranslationOn_"));
 				lab.View.SetCommand(CommandType.Disable);
-				Assert.Equal(new[] { MainState.Enabled, MainState.Paused, MainState.Disabled }, changes.ToArray());
+				Assert.Equal(new[] { MainState.Enabled, MainState.Paused, MainState.Enabled, MainState.Disabled },
+					changes.ToArray());
 				Assert.Equal(MainState.Disabled, lab.View.ActivityState);
 				Assert.DoesNotContain("ellen-booth", lab.Stm.AudioOperationsInterface.Table.Keys);
 				Assert.Equal(TextIds.DefaultControlToolTip, Panel.Tooltip(lab.View, "buttonPreset1"));

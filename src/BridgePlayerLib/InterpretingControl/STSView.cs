@@ -1983,6 +1983,7 @@ namespace InterpretingControl
 				stm_.WhoAmI( ref me );
 				this.textBoxDelegateName_.Text = this.GetUserName( me );
 				this.toggleCaptionOrInterpretation_.State = ToggleButton.ToggleState.LeftUp;
+				this.redirectedBack_ = false;
 				this.PresetUpdate( null, ActivityAction.Start );
 				foreach ( ParticipantEntry entry in interpreters_ )
 				{
