@@ -103,7 +103,7 @@ namespace InterpretingControl
 				new Bitmap( 
                     this.GetStream(TextIds.ButtonInterpreterPrevNormal)),
 				new Bitmap( 
-                    this.GetStream(TextIds.ButtonInterpreterPrevRIGt)),
+                    this.GetStream(TextIds.ButtonInterpreterPrevHover)),
 				new Bitmap( 
                     this.GetStream(TextIds.ButtonInterpreterPrevClick)),
 				new Bitmap( 
@@ -114,7 +114,7 @@ namespace InterpretingControl
 				new Bitmap( 
                     this.GetStream(TextIds.ButtonInterpreterNextNormal)),
 				new Bitmap( 
-                    this.GetStream(TextIds.ButtonInterpreterNextRIGt)),
+                    this.GetStream(TextIds.ButtonInterpreterNextHover)),
 				new Bitmap( 
                     this.GetStream(TextIds.ButtonInterpreterNextClick)),
 				new Bitmap( 
@@ -125,7 +125,7 @@ namespace InterpretingControl
 				new Bitmap( 
                     this.GetStream(TextIds.ButtonPresetOriginalNormal)),
 				new Bitmap( 
-                    this.GetStream(TextIds.ButtonPresetOriginalRIGt)),
+                    this.GetStream(TextIds.ButtonPresetOriginalHover)),
 				new Bitmap( 
                     this.GetStream(TextIds.ButtonPresetOriginalClick)),
 				new Bitmap( 
@@ -140,7 +140,7 @@ namespace InterpretingControl
 				new Bitmap( 
                     this.GetStream(TextIds.ButtonRecordNormal)),
 				new Bitmap( 
-                    this.GetStream(TextIds.ButtonRecordRIGt)),
+                    this.GetStream(TextIds.ButtonRecordHover)),
 				new Bitmap( 
                     this.GetStream(TextIds.ButtonRecordClick)),
 				new Bitmap( 
@@ -151,7 +151,7 @@ namespace InterpretingControl
 				new Bitmap( 
                     this.GetStream(TextIds.ButtonMuteNormal)),
 				new Bitmap( 
-                    this.GetStream(TextIds.ButtonMuteRIGt)),
+                    this.GetStream(TextIds.ButtonMuteHover)),
 				new Bitmap( 
                     this.GetStream(TextIds.ButtonMuteClick)),
 				new Bitmap( 

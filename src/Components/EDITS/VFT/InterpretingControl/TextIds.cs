@@ -38,23 +38,23 @@ namespace InterpretingControl
 
 		#region Skin images (each found by the ending of its embedded name)
 		public const string ButtonInterpreterPrevNormal = "ButtonInterpreterPrevNormal.png";
-		public const string ButtonInterpreterPrevRIGt = "ButtonInterpreterPrevHover.png";
+		public const string ButtonInterpreterPrevHover = "ButtonInterpreterPrevHover.png";
 		public const string ButtonInterpreterPrevClick = "ButtonInterpreterPrevClick.png";
 		public const string ButtonInterpreterPrevUnclickable = "ButtonInterpreterPrevUnclickable.png";
 		public const string ButtonInterpreterNextNormal = "ButtonInterpreterNextNormal.png";
-		public const string ButtonInterpreterNextRIGt = "ButtonInterpreterNextHover.png";
+		public const string ButtonInterpreterNextHover = "ButtonInterpreterNextHover.png";
 		public const string ButtonInterpreterNextClick = "ButtonInterpreterNextClick.png";
 		public const string ButtonInterpreterNextUnclickable = "ButtonInterpreterNextUnclickable.png";
 		public const string ButtonPresetOriginalNormal = "ButtonPresetOriginalNormal.png";
-		public const string ButtonPresetOriginalRIGt = "ButtonPresetOriginalHover.png";
+		public const string ButtonPresetOriginalHover = "ButtonPresetOriginalHover.png";
 		public const string ButtonPresetOriginalClick = "ButtonPresetOriginalClick.png";
 		public const string ButtonPresetOriginalUnclickable = "ButtonPresetOriginalUnclickable.png";
 		public const string ButtonRecordNormal = "ButtonRecordNormal.png";
-		public const string ButtonRecordRIGt = "ButtonRecordHover.png";
+		public const string ButtonRecordHover = "ButtonRecordHover.png";
 		public const string ButtonRecordClick = "ButtonRecordClick.png";
 		public const string ButtonRecordUnclickable = "ButtonRecordUnclickable.png";
 		public const string ButtonMuteNormal = "ButtonMuteNormal.png";
-		public const string ButtonMuteRIGt = "ButtonMuteHover.png";
+		public const string ButtonMuteHover = "ButtonMuteHover.png";
 		public const string ButtonMuteClick = "ButtonMuteClick.png";
 		public const string ButtonMuteUnclickable = "ButtonMuteUnclickable.png";
 		/// <summary>A preset image is a prefix, the preset number and the extension.</summary>
