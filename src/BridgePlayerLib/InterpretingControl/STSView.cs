@@ -281,16 +281,16 @@ namespace InterpretingControl
 					istm.Events.eventSessionUserChanged += new STMSessionUserChanged(this.istm_eventSessionUserChanged);
 					istm.Events.eventClassRoomChanged += new STMClassRoomChanged(this.istm_eventClassRoomChanged);
 					istm.Events.eventClassRoomUserChanged += new STMClassRoomUserChanged(this.istm_eventClassRoomUserChanged);
-					istm.Events.HookProperty( TextIds.StatePresetIdName,new STMUserPropertyChanged( this.istm_eventPropertyChanged) );
-					istm.Events.HookProperty( TextIds.StateRoleName,new STMUserPropertyChanged( this.IstmStateRoleName) );
-					istm.Events.HookProperty( TextIds.StateSessionIdName,new STMUserPropertyChanged( this.IstmStateSessionIdName) );
-					istm.Events.HookProperty( TextIds.StateLanguageName,new STMUserPropertyChanged( this.IstmStateLanguageName) );
-					istm.Events.HookProperty( TextIds.StateInterpreterSessionIdName,new STMUserPropertyChanged( this.IstmStateInterpreterSessionIdName) );
-					istm.Events.HookProperty( TextIds.StateRequestingCaptionName,new STMUserPropertyChanged( this.IstmStateRequestingCaptionName) );
-					istm.Events.HookProperty( TextIds.StateOriginalListeningName,new STMUserPropertyChanged( this.IstmStateOriginalListeningName) );
-					istm.Events.HookProperty( TextIds.StateCaptionOrInterpretationStartedName,new STMUserPropertyChanged( this.IstmStateCaptionOrInterpretationStartedName) );
+					istm.Events.HookProperty( TextIds.StatePresetIdName,new STMUserPropertyChanged( this.IstmStatePresetIdChanged) );
+					istm.Events.HookProperty( TextIds.StateRoleName,new STMUserPropertyChanged( this.IstmStateRoleChanged) );
+					istm.Events.HookProperty( TextIds.StateSessionIdName,new STMUserPropertyChanged( this.IstmStateSessionIdChanged) );
+					istm.Events.HookProperty( TextIds.StateLanguageName,new STMUserPropertyChanged( this.IstmStateLanguageChanged) );
+					istm.Events.HookProperty( TextIds.StateInterpreterSessionIdName,new STMUserPropertyChanged( this.IstmStateInterpreterSessionIdChanged) );
+					istm.Events.HookProperty( TextIds.StateRequestingCaptionName,new STMUserPropertyChanged( this.IstmStateRequestingCaptionChanged) );
+					istm.Events.HookProperty( TextIds.StateOriginalListeningName,new STMUserPropertyChanged( this.IstmStateOriginalListeningChanged) );
+					istm.Events.HookProperty( TextIds.StateCaptionOrInterpretationStartedName,new STMUserPropertyChanged( this.IstmStateCaptionOrInterpretationStartedChanged) );
 					istm.Events.HookProperty( TextIds.StateName,new STMUserPropertyChanged( this.IstmStateNameChanged) );
-					istm.Events.HookProperty( TextIds.StateDelegatesIfRedirectedDuringSessionName,new STMUserPropertyChanged( this.IstmStateDelegatesIfRedirectedDuringSessionName) );
+					istm.Events.HookProperty( TextIds.StateDelegatesIfRedirectedDuringSessionName,new STMUserPropertyChanged( this.IstmStateDelegatesIfRedirectedDuringSessionChanged) );
 				}
                 else if ( stm_ != null )
 				{
@@ -298,16 +298,16 @@ namespace InterpretingControl
 					stm_.Events.eventSessionUserChanged -= new STMSessionUserChanged(this.istm_eventSessionUserChanged);
 					stm_.Events.eventClassRoomChanged -= new STMClassRoomChanged(this.istm_eventClassRoomChanged);
 					stm_.Events.eventClassRoomUserChanged -= new STMClassRoomUserChanged(this.istm_eventClassRoomUserChanged);
-					stm_.Events.UnhookProperty( TextIds.StatePresetIdName,new STMUserPropertyChanged( this.istm_eventPropertyChanged) );
-					stm_.Events.UnhookProperty( TextIds.StateRoleName,new STMUserPropertyChanged( this.IstmStateRoleName) );
-					stm_.Events.UnhookProperty( TextIds.StateSessionIdName,new STMUserPropertyChanged( this.IstmStateSessionIdName) );
-					stm_.Events.UnhookProperty( TextIds.StateLanguageName,new STMUserPropertyChanged( this.IstmStateLanguageName) );
-					stm_.Events.UnhookProperty( TextIds.StateInterpreterSessionIdName,new STMUserPropertyChanged( this.IstmStateInterpreterSessionIdName) );
-					stm_.Events.UnhookProperty( TextIds.StateRequestingCaptionName,new STMUserPropertyChanged( this.IstmStateRequestingCaptionName) );
-					stm_.Events.UnhookProperty( TextIds.StateOriginalListeningName,new STMUserPropertyChanged( this.IstmStateOriginalListeningName) );
-					stm_.Events.UnhookProperty( TextIds.StateCaptionOrInterpretationStartedName,new STMUserPropertyChanged( this.IstmStateCaptionOrInterpretationStartedName) );
+					stm_.Events.UnhookProperty( TextIds.StatePresetIdName,new STMUserPropertyChanged( this.IstmStatePresetIdChanged) );
+					stm_.Events.UnhookProperty( TextIds.StateRoleName,new STMUserPropertyChanged( this.IstmStateRoleChanged) );
+					stm_.Events.UnhookProperty( TextIds.StateSessionIdName,new STMUserPropertyChanged( this.IstmStateSessionIdChanged) );
+					stm_.Events.UnhookProperty( TextIds.StateLanguageName,new STMUserPropertyChanged( this.IstmStateLanguageChanged) );
+					stm_.Events.UnhookProperty( TextIds.StateInterpreterSessionIdName,new STMUserPropertyChanged( this.IstmStateInterpreterSessionIdChanged) );
+					stm_.Events.UnhookProperty( TextIds.StateRequestingCaptionName,new STMUserPropertyChanged( this.IstmStateRequestingCaptionChanged) );
+					stm_.Events.UnhookProperty( TextIds.StateOriginalListeningName,new STMUserPropertyChanged( this.IstmStateOriginalListeningChanged) );
+					stm_.Events.UnhookProperty( TextIds.StateCaptionOrInterpretationStartedName,new STMUserPropertyChanged( this.IstmStateCaptionOrInterpretationStartedChanged) );
 					stm_.Events.UnhookProperty( TextIds.StateName,new STMUserPropertyChanged( this.IstmStateNameChanged) ); 
-					stm_.Events.UnhookProperty( TextIds.StateDelegatesIfRedirectedDuringSessionName,new STMUserPropertyChanged( this.IstmStateDelegatesIfRedirectedDuringSessionName) );
+					stm_.Events.UnhookProperty( TextIds.StateDelegatesIfRedirectedDuringSessionName,new STMUserPropertyChanged( this.IstmStateDelegatesIfRedirectedDuringSessionChanged) );
 				}
 
                 stm_ = istm;
@@ -534,7 +534,7 @@ namespace InterpretingControl
 			return -1;
 		}
 
-		private void istm_eventPropertyChanged( 
+		private void IstmStatePresetIdChanged( 
 			IClassRoom classRoom,
 			IUser user, 
 			string name,
@@ -585,7 +585,7 @@ namespace InterpretingControl
             }
 		}
 
-		private void IstmStateRoleName(
+		private void IstmStateRoleChanged(
 			IClassRoom classRoom,
 			IUser user, 
 			string name,
@@ -829,7 +829,7 @@ namespace InterpretingControl
             }
 		}
 
-		private void IstmStateSessionIdName(
+		private void IstmStateSessionIdChanged(
             IClassRoom classRoom,
 			IUser user, 
 			string name,
@@ -863,7 +863,7 @@ namespace InterpretingControl
 			}
 		}
 
-		private void IstmStateLanguageName(
+		private void IstmStateLanguageChanged(
             IClassRoom classRoom, 
 			IUser user, 
 			string name,
@@ -893,7 +893,7 @@ namespace InterpretingControl
 			}
 		}
 
-		private void IstmStateInterpreterSessionIdName(
+		private void IstmStateInterpreterSessionIdChanged(
 			IClassRoom classRoom,
 			IUser user, 
 			string name,
@@ -952,7 +952,7 @@ namespace InterpretingControl
 			}
 		}
 
-		private void IstmStateOriginalListeningName(
+		private void IstmStateOriginalListeningChanged(
 			IClassRoom classRoom, 
 			IUser user, 
 			string name,
@@ -961,7 +961,7 @@ namespace InterpretingControl
 		{
 			if (this.InvokeRequired)
 			{
-				this.Invoke(new STMUserPropertyChanged(this.IstmStateOriginalListeningName),
+				this.Invoke(new STMUserPropertyChanged(this.IstmStateOriginalListeningChanged),
 					new object[] {classRoom, user, name, stateList, op});
 				return;
 			}
@@ -1040,7 +1040,7 @@ namespace InterpretingControl
 			}
 		}
 
-		private void IstmStateRequestingCaptionName(
+		private void IstmStateRequestingCaptionChanged(
 			IClassRoom classRoom, 
 			IUser user, 
 			string name,
@@ -1084,7 +1084,7 @@ namespace InterpretingControl
 			}
 		}
 
-		private void IstmStateCaptionOrInterpretationStartedName(
+		private void IstmStateCaptionOrInterpretationStartedChanged(
 			IClassRoom classRoom, 
 			IUser user, 
 			string name,
@@ -1178,7 +1178,7 @@ namespace InterpretingControl
 			}
 		}
 
-		private void IstmStateDelegatesIfRedirectedDuringSessionName(
+		private void IstmStateDelegatesIfRedirectedDuringSessionChanged(
 			IClassRoom classRoom,
 			IUser user, 
 			string name,
