@@ -25,7 +25,7 @@ namespace InterpretingControl
 			public STM.Objects.IUser User;
 			public Role Role;
 			public int Slot;
-			public string Note;
+			public string Language;
 			public string SessionId;
 
 			public ParticipantEntry()
@@ -40,12 +40,12 @@ namespace InterpretingControl
 				STM.Objects.IUser user, 
 				Role role, 
 				int slot, 
-				string note) 
+				string language) 
 				{
 					this.User = user;
 					this.Role = role;
 					this.Slot = slot;
-					this.Note = note;
+					this.Language = language;
 				}
 		}
 
@@ -76,7 +76,7 @@ namespace InterpretingControl
             this.timer_.Tick += new EventHandler(this.timer_Tick);
             this.timer_.Interval = 1000; //every second
 
-            this.mouseInterpreter_ = false;
+            this.presetHeld_ = false;
             this.mySession_ = null;
             this.delegateSessionId_ = string.Empty;
             this.preset_ = new int[4];
@@ -885,7 +885,7 @@ namespace InterpretingControl
                 {
                     return;
                 }
-                ud.Note = (string)stateList.Value;
+                ud.Language = (string)stateList.Value;
                 this.UpdateUi();
 			}
 			catch ( Exception )
@@ -1306,15 +1306,15 @@ namespace InterpretingControl
         /// </summary>
 		public void SetControlImage(
 			ControlType control,
-			System.Drawing.Image i1,
-			System.Drawing.Image i2,
-			System.Drawing.Image i3,
-			System.Drawing.Image i4)
+			System.Drawing.Image normalImage,
+			System.Drawing.Image hoverImage,
+			System.Drawing.Image clickedImage,
+			System.Drawing.Image disabledImage)
 		{
 			try
 			{
 				ButtonControl.Button button = null;
-				ButtonToggleControl.ToggleButton button2 = null;
+				ButtonToggleControl.ToggleButton toggleButton = null;
 				switch (control)
 				{
 					case ControlType.ButtonInterpreterPrev:
@@ -1336,7 +1336,7 @@ namespace InterpretingControl
 						button = this.buttonPreset3;
 						break;
 					case ControlType.ButtonRecord:
-						button2 = this.toggleCaptionOrInterpretation_;
+						toggleButton = this.toggleCaptionOrInterpretation_;
 						break;
 					case ControlType.ButtonMute:
 						button = this.buttonMute_;
@@ -1346,8 +1346,8 @@ namespace InterpretingControl
 						break;
 				}
 				SetButtonImages(
-					i1, i2, i3, i4, 
-					button, button2);
+					normalImage, hoverImage, clickedImage, disabledImage, 
+					button, toggleButton);
 			}
 			catch (Exception)
 			{
@@ -1883,9 +1883,9 @@ namespace InterpretingControl
                         for (i = 0; i < interpreters.Count; i++)
                         {
                             text += this.GetUserName(interpreters[i].User)
-                                + ((null != interpreters[i].Note)
-                                   && ! interpreters[i].Note.Equals(string.Empty)
-                                 ? TextIds.LeftParen + interpreters[i].Note 
+                                + ((null != interpreters[i].Language)
+                                   && ! interpreters[i].Language.Equals(string.Empty)
+                                 ? TextIds.LeftParen + interpreters[i].Language 
                                  + TextIds.RightParen : string.Empty);
 
                             if (i != interpreters.Count - 1)
@@ -2226,7 +2226,7 @@ namespace InterpretingControl
 		private void timer_Tick(object sender, EventArgs e)
 		{
 			this.timer_.Stop();
-			this.mouseInterpreter_ = false;
+			this.presetHeld_ = false;
 
 			if ( this.buttonPreset1.State == ButtonControl.EventTypeButton.DOWN )
 			{
@@ -2300,9 +2300,9 @@ namespace InterpretingControl
 		{
 			if ( e.Event == ButtonControl.EventTypeButton.DOWN )
 			{
-				if ( !this.mouseInterpreter_ )
+				if ( !this.presetHeld_ )
 				{
-					this.mouseInterpreter_ = true;
+					this.presetHeld_ = true;
 					this.timer_.Stop();
 					this.timer_.Start();
 					return;
@@ -2310,7 +2310,7 @@ namespace InterpretingControl
 			}
 			else if ( e.Event == ButtonControl.EventTypeButton.UP )
 			{
-				this.mouseInterpreter_ = false;
+				this.presetHeld_ = false;
 				this.timer_.Stop();
 			}
 		}
@@ -2669,7 +2669,7 @@ namespace InterpretingControl
 		private Timer timer_;				// Timer for press-and-hold on preset buttons.
 
 		// Flag set while a preset button is held.
-		private bool mouseInterpreter_;
+		private bool presetHeld_;
 
 		private int myPresetId_;			// My own preset id as an interpreter.
 		private int[] preset_;				// Stores id of preset pressed on.
