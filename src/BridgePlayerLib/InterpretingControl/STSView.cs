@@ -343,7 +343,7 @@ namespace InterpretingControl
 							if ( currPresetId_ == presetId
 								&& null == this.FindInterpreters( interpreters_, currPresetId_ ) )
 							{
-								this.StopDelegate( (IItem)myUserInterface, (IItem)this.SearchSessionInfo( userData.SessionId ) );
+								this.StopDelegate( myUserInterface, this.SearchSessionInfo( userData.SessionId ) );
 								this.PresetUpdate( null );
 							}
 							this.UpdateUi();
@@ -436,7 +436,7 @@ namespace InterpretingControl
 			try
 			{
 				if ( this.delegateSessionId_ != null 
-					&& session.SessionId.Equals( this.delegateSessionId_.ToString( ) ) )
+					&& session.SessionId.Equals( this.delegateSessionId_ ) )
 				{
 					if (op == StateOperation.Add)
 					{
@@ -738,14 +738,14 @@ namespace InterpretingControl
                     }
                     else
                     {
-                        this.StopDelegate((IItem)myUserInterface, (IItem)sessionInfo_);
+                        this.StopDelegate(myUserInterface, sessionInfo_);
                     }
                 }
                 else
                 {
                     StopDelegate(
-                        (IItem)myUserInterface,
-                        (IItem)this.GetInterpreterSession(this.currPresetId_));
+                        myUserInterface,
+                        this.GetInterpreterSession(this.currPresetId_));
 
                     if (myRole_ == Role.Delegate)
                     {
@@ -787,16 +787,16 @@ namespace InterpretingControl
                         else
                         {
                             this.SetupDelegate(
-                                (IItem)myUserInterface,
-                                (IItem)sessionInfo_,
+                                myUserInterface,
+                                sessionInfo_,
                                 false);
                         }
                     }
                     else
                     {
                         this.SetupDelegate(
-                            (IItem)myUserInterface,
-                            (IItem)GetInterpreterSession(currPresetId_),
+                            myUserInterface,
+                            GetInterpreterSession(currPresetId_),
                             true);
 
                         if (myRole_ == Role.Delegate)
@@ -1001,10 +1001,10 @@ namespace InterpretingControl
                         if (this.delegateListenOriginal_)
                         {
                             if (this.toggleCaptionOrInterpretation_.State
-                                != (ToggleButton.ToggleState.LeftUp))
+                                != ToggleButton.ToggleState.LeftUp)
                             {
                                 this.toggleCaptionOrInterpretation_.State =
-                                    (ToggleButton.ToggleState.LeftUp);
+                                    ToggleButton.ToggleState.LeftUp;
 
                                 this.toggleOriginal_EventButton(
                                     this.toggleCaptionOrInterpretation_,
@@ -1018,10 +1018,10 @@ namespace InterpretingControl
                         else
                         {
                             if (this.toggleCaptionOrInterpretation_.State
-                                != (ToggleButton.ToggleState.RightDown))
+                                != ToggleButton.ToggleState.RightDown)
                             {
                                 this.toggleCaptionOrInterpretation_.State =
-                                    (ToggleButton.ToggleState.RightDown);
+                                    ToggleButton.ToggleState.RightDown;
 
                                 this.toggleOriginal_EventButton(
                                     this.toggleCaptionOrInterpretation_,
@@ -1072,8 +1072,8 @@ namespace InterpretingControl
 				else
 				{
 					this.UpdateRedirectedDelegateList(
-                        this.toggleCaptionOrInterpretation_.State == (ToggleButton.ToggleState.LeftUp) 
-                        && this.buttonMute_.State == (ButtonControl.EventTypeButton.NONE));
+                        this.toggleCaptionOrInterpretation_.State == ToggleButton.ToggleState.LeftUp 
+                        && this.buttonMute_.State == ButtonControl.EventTypeButton.NONE);
 				}
 
 				this.UpdateUi();
@@ -1135,11 +1135,11 @@ namespace InterpretingControl
 
             if (!redirected)
             {
-                this.toggleCaptionOrInterpretation_.State = (ToggleButton.ToggleState.LeftUp);
+                this.toggleCaptionOrInterpretation_.State = ToggleButton.ToggleState.LeftUp;
             }
             else
             {
-                this.toggleCaptionOrInterpretation_.State = (ToggleButton.ToggleState.RightDown);
+                this.toggleCaptionOrInterpretation_.State = ToggleButton.ToggleState.RightDown;
             }
 
             if (this.sessionInfo_ != null)
@@ -1263,10 +1263,10 @@ namespace InterpretingControl
 
                 foreach (IUser u in this.delegates_)
                 {
-                    this.cs_SetClientProperty((IItem)me, (IItem)u, connect);
+                    this.cs_SetClientProperty(me, u, connect);
                 }
 
-                this.cs_SetClientProperty((IItem)me, (IItem)this.mySession_, connect);
+                this.cs_SetClientProperty(me, this.mySession_, connect);
 			}
 			catch (Exception)
 			{
@@ -1540,7 +1540,7 @@ namespace InterpretingControl
             pb.VisibleToAll = true;
 
             this.stm_.CommonOperationsInterface.SetState(
-                this.classRoom_, (IItem)iUser, (IPropertyBag)pb);
+                this.classRoom_, iUser, pb);
         }
 
         private void RemoveStmProperty(string name)
@@ -1562,7 +1562,7 @@ namespace InterpretingControl
             pb.Add( name, null );
             pb.VisibleToAll = true;
             this.stm_.CommonOperationsInterface.RemoveState(
-                this.classRoom_, (IItem)iUser, (IPropertyBag)pb);
+                this.classRoom_, iUser, pb);
         }
 
 		private void SetupDelegate(IItem me, IItem interpretee, bool redirect)
@@ -1595,7 +1595,7 @@ namespace InterpretingControl
 			pb2.SetProperty( CMCCommonDefs.CMC_AUDIO_MIC_MUTE, redirect );
 			pb2.SetProperty( CMCCommonDefs.CMC_AUDIO_SPEAKER_MUTE, true );
 			this.stm_.AudioOperationsInterface.Monitor(
-				this.classRoom_, me, interpretee, (IPropertyBag)pb1, (IPropertyBag)pb2 );
+				this.classRoom_, me, interpretee, pb1, pb2 );
 		}
 
 		private void StartDelegate(ISession session)
@@ -1614,7 +1614,7 @@ namespace InterpretingControl
 				CMCCommonDefs.CMC_AUDIO_MIC_MUTE,
 				true );
 			this.stm_.AudioOperationsInterface.StartAudio(
-				this.classRoom_, session, (IPropertyBag)pb );
+				this.classRoom_, session, pb );
 		}
 
 		private void cs_SetClientProperty(
@@ -1629,7 +1629,7 @@ namespace InterpretingControl
 				this.classRoom_,
 				me,
 				interpretee, 
-				(IPropertyBag)pb,
+				pb,
 				UtilPropertySetType.ServerClient ); 
 		}
 
@@ -1668,9 +1668,9 @@ namespace InterpretingControl
 
 			this.stm_.AudioOperationsInterface.SetProperties(
 				this.classRoom_,
-				(IItem)me, 
-				(IItem)this.sessionInfo_, 
-				(IPropertyBag)pb, 
+				me, 
+				this.sessionInfo_, 
+				pb, 
 				UtilPropertySetType.ServerClient );
 		}
 
@@ -1693,9 +1693,9 @@ namespace InterpretingControl
 
 			this.stm_.AudioOperationsInterface.SetProperties(
 				this.classRoom_,
-				(IItem)me, 
-				(IItem)session, 
-				(IPropertyBag)pb, 
+				me, 
+				session, 
+				pb, 
 				UtilPropertySetType.ServerClient );
 		}
 
@@ -1717,7 +1717,7 @@ namespace InterpretingControl
 			pb.SetProperty( subName, value );
 
 			this.stm_.AudioOperationsInterface.SetAudioPropertiesUnderSession(
-				this.classRoom_, session, (IItem)me, (IPropertyBag)pb );
+				this.classRoom_, session, me, pb );
 		}
 
 		private void UpdateResource()
@@ -1737,8 +1737,7 @@ namespace InterpretingControl
 					// Update tooltips.
 					if ( this.InvokeRequired || beInvoked )
 					{
-						this.BeginInvoke( new Action(this.UpdateResource), 
-							(object[])null );
+						this.BeginInvoke( new Action(this.UpdateResource) );
 						return;
 					}
 
@@ -1782,8 +1781,7 @@ namespace InterpretingControl
                 if ( this.InvokeRequired || beinvoked )
                 {
                     // Call back in the appropriate user-interface thread.
-                    this.BeginInvoke( new Action(this.UpdateUi), 
-                        (object[])null );
+                    this.BeginInvoke( new Action(this.UpdateUi) );
                     return;
                 }
 
@@ -1975,7 +1973,7 @@ namespace InterpretingControl
 			{
 				if ( this.InvokeRequired )
 				{
-					this.Invoke( new Action(this.EnableUi), (object[])null );
+					this.Invoke( new Action(this.EnableUi) );
 					return;
 				}
 
