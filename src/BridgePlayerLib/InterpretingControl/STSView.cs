@@ -1215,29 +1215,23 @@ namespace InterpretingControl
 
                 try
                 {
-                    try
+                    IUser delegatee = (IUser)stateList.Value;
+                    if ( null != delegatee )
                     {
-                        IUser delegatee = (IUser)stateList.Value;
-                        if ( null != delegatee )
+                        if (op == StateOperation.Add)
                         {
-                            if (op == StateOperation.Add)
-                            {
-                                this.delegates_.Add(delegatee);
-                            }
-                            else
-                            {
-                                this.delegates_.Remove(delegatee);
-                            }
-
-                            this.UpdateRedirectedDelegateList(
-                                !redirectedBack_
-                                && !monitorState_);
+                            this.delegates_.Add(delegatee);
                         }
-                    
+                        else
+                        {
+                            this.delegates_.Remove(delegatee);
+                        }
+
+                        this.UpdateRedirectedDelegateList(
+                            !redirectedBack_
+                            && !monitorState_);
                     }
-                    catch (System.InvalidCastException)
-                    {
-                    }
+                
                 }
                 catch (System.InvalidCastException)
                 {
