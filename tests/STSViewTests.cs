@@ -11,8 +11,8 @@ namespace InterpretingControl.Tests
 	using Xunit;
 
 	/// <summary>
-	/// The panel's jobs, each through the example's lab as a user and the lab see them, then the
-	/// rules they rest on.
+	/// What the panel does, each use through the example's lab as a user and the lab see it, then
+	/// the rules it rests on.
 	/// </summary>
 	public class STSViewTests
 	{
