@@ -170,6 +170,8 @@ namespace InterpretingControl.Tests
 				lab.SetState(carl, TextIds.StateRoleName, Role.Interpreter, TextIds.StatePresetIdName, 3,
 					TextIds.StateInterpreterSessionIdName, "ellen-booth");
 				lab.SetState(dan, TextIds.StateRoleName, Role.Interpreter, TextIds.StatePresetIdName, 4);
+				// Frank's states come before he shows in the class room: his session is not known yet.
+				lab.SetState(new User("frank"), TextIds.StateRoleName, Role.Interpreter, TextIds.StatePresetIdName, 5);
 
 				Assert.Equal(string.Empty, Panel.Printed(() => Panel.Press(lab.View, Next)));
 				Panel.Press(lab.View, Prev);

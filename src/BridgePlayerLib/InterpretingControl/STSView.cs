@@ -1459,7 +1459,7 @@ namespace InterpretingControl
 
             if (null == iUser)
             {
-                return string.Empty;
+                return null;
             }
 
             return (string)iUser.StateListInterface.GetProperty(TextIds.StateInterpreterSessionIdName);
