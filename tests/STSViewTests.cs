@@ -154,6 +154,12 @@ namespace InterpretingControl.Tests
 				Assert.Equal("Ch: 00", Panel.Text(lab.View, Channel));
 				Assert.DoesNotContain("ellen -> anna-booth", audio.Keys);
 				Assert.Equal(false, audio["ellen -> class"]["SpeakerMute"]);
+
+				// Anna moves to channel 4 while I listen to her: leaving her old channel ends her audio.
+				Panel.Press(lab.View, Prev);
+				lab.SetState(lab.Anna, TextIds.StatePresetIdName, 4);
+				Panel.Press(lab.View, Next);
+				Assert.DoesNotContain("ellen -> anna-booth", audio.Keys);
 			}
 		}
 

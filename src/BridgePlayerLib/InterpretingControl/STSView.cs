@@ -343,7 +343,6 @@ namespace InterpretingControl
 							if ( currPresetId_ == presetId
 								&& null == this.FindInterpreters( interpreters_, currPresetId_ ) )
 							{
-								this.StopDelegate( myUserInterface, this.SearchSessionInfo( userData.SessionId ) );
 								this.PresetUpdate( null );
 							}
 							this.UpdateUi();
@@ -745,7 +744,7 @@ namespace InterpretingControl
                 {
                     StopDelegate(
                         myUserInterface,
-                        this.GetInterpreterSession(this.currPresetId_));
+                        this.currPresetSession_);
 
                     if (myRole_ == Role.Delegate)
                     {
@@ -794,9 +793,10 @@ namespace InterpretingControl
                     }
                     else
                     {
+                        this.currPresetSession_ = GetInterpreterSession(currPresetId_);
                         this.SetupDelegate(
                             myUserInterface,
-                            GetInterpreterSession(currPresetId_),
+                            this.currPresetSession_,
                             true);
 
                         if (myRole_ == Role.Delegate)
@@ -2648,6 +2648,7 @@ namespace InterpretingControl
 		private string sessionId_;		// Both for the interpreter and the delegate.
 		private Role myRole_;
 		private int currPresetId_;
+		private ISession currPresetSession_;	// The interpreter's session listened to on currPresetId_.
 
 		private bool monitored_;
 
